@@ -1,0 +1,66 @@
+using GTA;
+using Xunit;
+
+namespace Havoc.Tests {
+    public class CarClearersTests : HookTest {
+        public CarClearersTests() {
+            Config.CarClearersSpeed = 40;
+            Config.CarClearersObeyTrafficLaws = true;
+            Config.CarClearersDriveToWaypoint = false;
+        }
+
+        [Fact]
+        public void CarClearersDriveAbandonedVehiclesAway() {
+            SaveConfig();
+            Vehicle abandoned = Car(10, driver: false);
+            abandoned.DoorLock = DoorLock.Locked;
+            Vehicle driven = Car(12);
+            Vehicle wreck = Car(14, driver: false);
+            wreck.isAlive = false;
+            Vehicle farAway = Car(Config.CarClearersPerimeter + 5, driver: false);
+
+            Press("TriggerCarClearers");
+
+            Assert.Contains("Car clearers called.", Shown);
+            Ped clearer = DriverOf(abandoned);
+            Assert.Equal(DoorLock.None, abandoned.DoorLock);
+            Assert.Equal("cruise at 20, obeying traffic laws", clearer.CurrentTask);
+            Assert.True(clearer.Released && abandoned.Released);
+            Assert.Null(DriverOf(driven).CurrentTask);
+            Assert.Null(DriverOf(wreck));
+            Assert.Null(DriverOf(farAway));
+        }
+
+        [Fact]
+        public void WithAWaypointClearersWalkInAndDriveThereStillNeeded() {
+            Config.CarClearersDriveToWaypoint = true;
+            Config.CreateCarClearersOutside = true;
+            SaveConfig();
+            Game.Waypoint = new Blip(new Vector3(200, 0, 0));
+            Vehicle abandoned = Car(10, driver: false);
+
+            Press("TriggerCarClearers");
+
+            Ped clearer = DriverOf(abandoned);
+            Assert.True(clearer.Task.AlwaysKeepTask);
+            Assert.Equal("drive to (200, 0, 0) at 20, obeying traffic laws", clearer.CurrentTask);
+            Assert.False(clearer.Released || abandoned.Released);
+        }
+
+        [Fact]
+        public void PlayersLastVehicleIsClearedOnlyWithInvolvePlayer() {
+            SaveConfig();
+            Vehicle last = Car(10, driver: false);
+            World.Player.Character.Task.EnterVehicle(last, VehicleSeat.Driver);
+            World.Player.Character.LeaveVehicle();
+
+            Press("TriggerCarClearers");
+            Assert.Null(DriverOf(last));
+
+            Config.InvolvePlayer = true;
+            SaveConfig();
+            Press("TriggerCarClearers");
+            Assert.NotNull(DriverOf(last));
+        }
+    }
+}
