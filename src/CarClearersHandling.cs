@@ -123,8 +123,7 @@ namespace Havoc {
         }
 
         private void GenerateCarClearers() {
-            // Vehicles that no longer exist are skipped. Every entry is dropped after the loop
-            // either way.
+            // Vehicles that no longer exist are skipped. The list is kept for both release passes.
             foreach (var vehicle in _vehiclesToClear.Where(CommonFunctions.VehicleExists)) {
                 vehicle.DoorLock = DoorLock.None;
                 Ped carClearerDriver;
@@ -141,10 +140,6 @@ namespace Havoc {
                 if (CommonFunctions.PedExists(carClearerDriver))
                     CarClearerDrive(carClearerDriver, vehicle);
             }
-
-            // Clearing empties the list that both release passes check, so after a trigger they
-            // normally find nothing to release.
-            _vehiclesToClear.Clear();
         }
 
         /// <summary>
@@ -194,18 +189,17 @@ namespace Havoc {
                 List<Vehicle> vehiclesToRelease = _vehiclesToClear.ToList();
                 foreach (Vehicle vehicle in vehiclesToRelease) {
                     Ped driver = vehicle.GetPedOnSeat(VehicleSeat.Driver);
-                    // The first missing vehicle ends the whole pass; the remaining entries wait
-                    // for the next tick.
-                    if (!CommonFunctions.VehicleExists(vehicle)) return;
+                    // A missing vehicle is skipped; the remaining entries are still checked.
+                    if (!CommonFunctions.VehicleExists(vehicle)) continue;
 
                     // Deletes the vehicle and its driver only if they are off screen and more than
-                    // 50 units from the player. The entry is dropped from tracking either way.
-                    CommonFunctions.DeleteWhenOffScreen(
+                    // 50 units from the player. Only then is the entry dropped from tracking.
+                    if (CommonFunctions.DeleteWhenOffScreen(
                        vehicle,
                        Player.Character.Position,
                        driver,
-                       50);
-                    _vehiclesToClear.Remove(vehicle);
+                       50))
+                        _vehiclesToClear.Remove(vehicle);
                 }
             }
         }

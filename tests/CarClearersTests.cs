@@ -62,5 +62,62 @@ namespace Havoc.Tests {
             Press("TriggerCarClearers");
             Assert.NotNull(DriverOf(last));
         }
+
+        [Fact]
+        public void ClearerAtTheWaypointStopsAndItsDriverGetsOutAndIsReleased() {
+            Config.CarClearersDriveToWaypoint = true;
+            SaveConfig();
+            Game.Waypoint = new Blip(new Vector3(100, 0, 0));
+            Vehicle abandoned = Car(10, driver: false);
+            Press("TriggerCarClearers");
+            Ped clearer = DriverOf(abandoned);
+
+            Core.RaiseTick();
+            Assert.Same(clearer, DriverOf(abandoned));
+
+            abandoned.Position = new Vector3(95, 5, 30);
+            Core.RaiseTick();
+
+            Assert.Equal(0, abandoned.Speed);
+            Assert.False(clearer.isInVehicle());
+            Assert.True(clearer.Released);
+            Assert.False(Game.Exists(clearer));
+            Assert.True(abandoned.Released && Game.Exists(abandoned));
+        }
+
+        [Fact]
+        public void ClearerIsKeptWhenThePlayerIsNearTheWaypoint() {
+            Config.CarClearersDriveToWaypoint = true;
+            SaveConfig();
+            Game.Waypoint = new Blip(new Vector3(100, 0, 0));
+            World.Player.Character.Position = new Vector3(85, 0, 0);
+            Vehicle abandoned = Car(95, driver: false);
+            Press("TriggerCarClearers");
+            Ped clearer = DriverOf(abandoned);
+
+            Core.RaiseTick();
+
+            Assert.False(clearer.isInVehicle());
+            Assert.True(clearer.Released && Game.Exists(clearer));
+        }
+
+        [Fact]
+        public void ClearerOffScreenAndOver50UnitsAwayIsDeletedWithItsDriver() {
+            SaveConfig();
+            Vehicle removedByTheGame = Car(5, driver: false);
+            Vehicle abandoned = Car(10, driver: false);
+            Press("TriggerCarClearers");
+            Ped clearer = DriverOf(abandoned);
+            removedByTheGame.Delete();
+
+            abandoned.Position = new Vector3(60, 0, 0);
+            Core.RaiseTick();
+            Assert.True(Game.Exists(abandoned));
+
+            abandoned.Position = new Vector3(Vehicle.ScreenDistance + 10, 0, 0);
+            Core.RaiseTick();
+            Assert.False(Game.Exists(abandoned));
+            Assert.False(Game.Exists(clearer));
+        }
     }
 }
