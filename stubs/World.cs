@@ -9,7 +9,8 @@ namespace GTA {
     public enum BlipIcon { Building_Garage }
 
     /// <summary>
-    /// The stand-in world, kept in memory. The player's character is ped 1, at the origin.
+    /// The stand-in world, kept in memory, with the waypoint and the map's blips. The player's
+    /// character is ped 1, at the origin.
     /// </summary>
     public static class World {
         public static readonly List<Blip> Blips = new List<Blip>();
@@ -21,6 +22,10 @@ namespace GTA {
         }
 
         public static Player Player { get; private set; }
+        /// <summary>
+        /// The waypoint the player set on the map, or null.
+        /// </summary>
+        public static Blip Waypoint { get; set; }
 
         /// <summary>
         /// Empties the world, the waypoint and the map, and places a new player's character.
@@ -30,7 +35,7 @@ namespace GTA {
             Peds.Clear();
             Vehicles.Clear();
             Entity.LastId = 0;
-            Game.Waypoint = null;
+            Waypoint = null;
             Player = new Player(CreatePed(new Vector3()));
         }
 
@@ -68,10 +73,6 @@ namespace GTA {
 
     public static class Game {
         public static bool LoadAllPathNodes { get; set; }
-        /// <summary>
-        /// The waypoint the player set on the map, or null.
-        /// </summary>
-        public static Blip Waypoint { get; set; }
 
         public static void DisplayText(string text, int duration) {
             Console.WriteLine(text);
@@ -82,7 +83,7 @@ namespace GTA {
         }
 
         public static Blip GetWaypoint() {
-            return Waypoint;
+            return World.Waypoint;
         }
     }
 

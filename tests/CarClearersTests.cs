@@ -36,7 +36,7 @@ namespace Havoc.Tests {
             Config.CarClearersDriveToWaypoint = true;
             Config.CreateCarClearersOutside = true;
             SaveConfig();
-            Game.Waypoint = new Blip(new Vector3(200, 0, 0));
+            World.Waypoint = new Blip(new Vector3(200, 0, 0));
             Vehicle abandoned = Car(10, driver: false);
 
             Press("TriggerCarClearers");
@@ -67,7 +67,7 @@ namespace Havoc.Tests {
         public void ClearerAtTheWaypointStopsAndItsDriverGetsOutAndIsReleased() {
             Config.CarClearersDriveToWaypoint = true;
             SaveConfig();
-            Game.Waypoint = new Blip(new Vector3(100, 0, 0));
+            World.Waypoint = new Blip(new Vector3(100, 0, 0));
             Vehicle abandoned = Car(10, driver: false);
             Press("TriggerCarClearers");
             Ped clearer = DriverOf(abandoned);
@@ -89,7 +89,7 @@ namespace Havoc.Tests {
         public void ClearerIsKeptWhenThePlayerIsNearTheWaypoint() {
             Config.CarClearersDriveToWaypoint = true;
             SaveConfig();
-            Game.Waypoint = new Blip(new Vector3(100, 0, 0));
+            World.Waypoint = new Blip(new Vector3(100, 0, 0));
             World.Player.Character.Position = new Vector3(85, 0, 0);
             Vehicle abandoned = Car(95, driver: false);
             Press("TriggerCarClearers");
