@@ -7,11 +7,11 @@ namespace Havoc.Tests {
             Config.CarClearersSpeed = 40;
             Config.CarClearersObeyTrafficLaws = true;
             Config.CarClearersDriveToWaypoint = false;
+            SaveConfig();
         }
 
         [Fact]
         public void CarClearersDriveAbandonedVehiclesAway() {
-            SaveConfig();
             Vehicle abandoned = Car(10, driver: false);
             abandoned.DoorLock = DoorLock.Locked;
             Vehicle driven = Car(12);
@@ -49,7 +49,6 @@ namespace Havoc.Tests {
 
         [Fact]
         public void PlayersLastVehicleIsClearedOnlyWithInvolvePlayer() {
-            SaveConfig();
             Vehicle last = Car(10, driver: false);
             World.Player.Character.Task.EnterVehicle(last, VehicleSeat.Driver);
             World.Player.Character.LeaveVehicle();
@@ -103,7 +102,6 @@ namespace Havoc.Tests {
 
         [Fact]
         public void ClearerOffScreenAndOver50UnitsAwayIsDeletedWithItsDriver() {
-            SaveConfig();
             Vehicle removedByTheGame = Car(5, driver: false);
             Vehicle abandoned = Car(10, driver: false);
             Press("TriggerCarClearers");
