@@ -47,8 +47,9 @@ namespace Havoc.Example {
                     Console.WriteLine(words.Length > 1 ? "waypoint at " + World.Waypoint.Position : "no waypoint");
                     break;
                 case "move": // move ID X Y Z
-                    Find<Entity>(words[1]).Position = At(words, 2);
-                    Console.WriteLine(Find<Entity>(words[1]) + " moved to " + At(words, 2));
+                    Entity entity = Find<Entity>(words[1]);
+                    entity.Position = At(words, 2);
+                    Console.WriteLine(entity + " moved to " + At(words, 2));
                     break;
                 case "kill":
                     Find<Ped>(words[1]).isDead = true;

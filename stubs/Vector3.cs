@@ -38,7 +38,7 @@ namespace GTA {
         }
 
         public float DistanceTo2D(Vector3 other) {
-            return new Vector3(X, Y, 0).DistanceTo(new Vector3(other.X, other.Y, 0));
+            return ToGround().DistanceTo(other.ToGround());
         }
 
         public override bool Equals(object obj) {
