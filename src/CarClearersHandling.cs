@@ -14,6 +14,7 @@ namespace Havoc {
         // make object threadsafe for multithreading
         private static readonly object SyncLock = new object();
         private readonly ConfigurationProvider _configProvider;
+        private readonly Dictionary<Ped, Vehicle> _carClearersWalkingIn = new Dictionary<Ped, Vehicle>();
         private Vector3 _currentWaypoint;
         private List<Vehicle> _vehiclesToClear;
 
@@ -122,6 +123,15 @@ namespace Havoc {
             }
         }
 
+        private void DriveCarClearersWhoGotIn() {
+            foreach (var walkingIn in _carClearersWalkingIn.Where(pair =>
+                                                                 CommonFunctions.PedExists(pair.Key) &&
+                                                                 pair.Key.isInVehicle(pair.Value)).ToList()) {
+                _carClearersWalkingIn.Remove(walkingIn.Key);
+                CarClearerDrive(walkingIn.Key, walkingIn.Value);
+            }
+        }
+
         private void GenerateCarClearers() {
             // Vehicles that no longer exist are skipped. The list is kept for both release passes.
             foreach (var vehicle in _vehiclesToClear.Where(CommonFunctions.VehicleExists)) {
@@ -133,6 +143,10 @@ namespace Havoc {
                     carClearerDriver = World.CreatePed(vehicle.Position.Around(10f).ToGround());
                     carClearerDriver.Task.AlwaysKeepTask = true;
                     carClearerDriver.Task.EnterVehicle(vehicle, VehicleSeat.Driver);
+                    // A drive task now would replace the enter task, so it is given on the tick
+                    // once the driver sits in the vehicle.
+                    _carClearersWalkingIn[carClearerDriver] = vehicle;
+                    continue;
                 }
                 else
                     carClearerDriver = vehicle.CreatePedOnSeat(VehicleSeat.Driver);
@@ -173,6 +187,7 @@ namespace Havoc {
             // The config is reread from disk on every tick (250 ms), so edits to the settings file
             // apply without reloading.
             _configProvider.ReReadConfiguration();
+            DriveCarClearersWhoGotIn();
             ReleaseCarClearersWhenWaypointIsReached();
             ReleaseCarClearersWhenOffScreen();
         }
@@ -188,9 +203,9 @@ namespace Havoc {
                 // Iterates over a copy because entries are removed inside the loop.
                 List<Vehicle> vehiclesToRelease = _vehiclesToClear.ToList();
                 foreach (Vehicle vehicle in vehiclesToRelease) {
-                    Ped driver = vehicle.GetPedOnSeat(VehicleSeat.Driver);
                     // A missing vehicle is skipped; the remaining entries are still checked.
                     if (!CommonFunctions.VehicleExists(vehicle)) continue;
+                    Ped driver = vehicle.GetPedOnSeat(VehicleSeat.Driver);
 
                     // Deletes the vehicle and its driver only if they are off screen and more than
                     // 50 units from the player. Only then is the entry dropped from tracking.

@@ -40,8 +40,8 @@ namespace Havoc {
             if (!madDriver.isInVehicle(hisVehicle)) return;
             if (MadDriverIsAlreadyInList(madDriver)) return;
 
-            madDriver.isRequiredForMission = false;
-            hisVehicle.isRequiredForMission = false;
+            madDriver.isRequiredForMission = true;
+            hisVehicle.isRequiredForMission = true;
 
             var newItem = new MadDriversData {
                 MadDriver = madDriver,

@@ -60,6 +60,10 @@ namespace GTA {
         public bool isInjured { get; set; }
         public PedType PedType { get; set; }
         public PedTasks Task { get; private set; }
+        /// <summary>
+        /// The vehicle the ped walks to, until it gets in or is given another task.
+        /// </summary>
+        internal Vehicle Entering { get; set; }
         internal Vehicle LastVehicle { get; private set; }
 
         public override Vector3 Position {
@@ -103,11 +107,15 @@ namespace GTA {
             vehicle.Driver?.LeaveVehicle();
             vehicle.Driver = this;
             CurrentVehicle = LastVehicle = vehicle;
+            // Getting in ends the enter task.
+            CurrentTask = null;
+            Entering = null;
             Show("got into " + vehicle);
         }
 
         internal void SetTask(string task) {
             CurrentTask = task;
+            Entering = null;
             Show(task ?? "no task");
         }
     }
@@ -125,21 +133,26 @@ namespace GTA {
             _ped.SetTask(null);
         }
 
+        /// <summary>
+        /// A driving task moves the vehicle only while the ped sits in it.
+        /// </summary>
         public void CruiseWithVehicle(Vehicle vehicle, float speed, bool obeyTrafficLaws) {
-            vehicle.Speed = speed;
+            if (_ped.isInVehicle(vehicle)) vehicle.Speed = speed;
             _ped.SetTask("cruise at " + speed + (obeyTrafficLaws ? ", obeying traffic laws" : ""));
         }
 
         public void DriveTo(Vector3 position, float speed, bool obeyTrafficLaws, bool allowWrongWay) {
-            _ped.CurrentVehicle.Speed = speed;
+            if (_ped.isInVehicle()) _ped.CurrentVehicle.Speed = speed;
             _ped.SetTask("drive to " + position + " at " + speed + (obeyTrafficLaws ? ", obeying traffic laws" : ""));
         }
 
         /// <summary>
-        /// Seats the ped at once; the seat's former occupant gets out.
+        /// The ped walks to the vehicle and gets in at the next tick, unless another task replaces
+        /// this one first; the seat's former occupant gets out.
         /// </summary>
         public void EnterVehicle(Vehicle vehicle, VehicleSeat seat) {
-            _ped.EnterVehicle(vehicle);
+            _ped.SetTask("walk to " + vehicle);
+            _ped.Entering = vehicle;
         }
     }
 

@@ -22,6 +22,7 @@ namespace GTA {
         }
 
         public void RaiseTick() {
+            World.Advance();
             Tick?.Invoke(this, EventArgs.Empty);
         }
 

@@ -54,6 +54,13 @@ namespace GTA {
         }
 
         /// <summary>
+        /// The world moves on before each tick: a ped told to enter a vehicle gets in.
+        /// </summary>
+        internal static void Advance() {
+            foreach (Ped ped in Peds.Where(ped => ped.Entering != null)) ped.EnterVehicle(ped.Entering);
+        }
+
+        /// <summary>
         /// The living peds within the radius.
         /// </summary>
         public static Ped[] GetPeds(Vector3 position, float radius) {

@@ -40,6 +40,7 @@ namespace Havoc.Tests {
             Vehicle abandoned = Car(10, driver: false);
 
             Press("TriggerCarClearers");
+            Core.RaiseTick();
 
             Ped clearer = DriverOf(abandoned);
             Assert.True(clearer.Task.AlwaysKeepTask);
@@ -51,6 +52,7 @@ namespace Havoc.Tests {
         public void PlayersLastVehicleIsClearedOnlyWithInvolvePlayer() {
             Vehicle last = Car(10, driver: false);
             World.Player.Character.Task.EnterVehicle(last, VehicleSeat.Driver);
+            Core.RaiseTick();
             World.Player.Character.LeaveVehicle();
 
             Press("TriggerCarClearers");

@@ -38,6 +38,7 @@ namespace Havoc.Tests {
             Ped player = World.Player.Character;
             player.PedType = PedType.Cop;
             player.Task.EnterVehicle(Car(10, driver: false), VehicleSeat.Driver);
+            Core.RaiseTick();
 
             Press("StartHavoc");
 
@@ -55,6 +56,7 @@ namespace Havoc.Tests {
             Assert.Same(DriverOf(taxi), tracked.MadDriver);
             Assert.Same(taxi, tracked.MadDriversVehicle);
             Assert.Equal("Taxi", tracked.VehicleName);
+            Assert.True(taxi.isRequiredForMission && DriverOf(taxi).isRequiredForMission);
         }
 
         [Fact]
