@@ -26,7 +26,7 @@ namespace Havoc {
         /// Core interval.
         /// </summary>
         public CarClearersHandling(KeyHandling keyHandling) {
-            Interval = 250;
+            Interval = CommonFunctions.SHORT_INTERVAL;
             _configProvider = ConfigurationProvider.CreateOrGetThis();
             keyHandling.Core.Tick += HandleCarClearers;
             _vehiclesToClear = new List<Vehicle>();

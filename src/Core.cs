@@ -23,7 +23,7 @@ namespace Havoc
             _configProvider = ConfigurationProvider.CreateOrGetThis();
             MadDriversHandling = new MadDriversHandling();
             KeyDown += OnKeyDown;
-            Interval = 250;
+            Interval = CommonFunctions.SHORT_INTERVAL;
             Tick += OnTick;
         } 
 
