@@ -119,7 +119,7 @@ namespace Havoc {
             return ped != null && Game.Exists(ped);
         }
 
-        internal static bool PlayerIsStittingOnDriversSeat(Ped player, Vehicle currentVehicle) {
+        internal static bool PlayerIsSittingOnDriversSeat(Ped player, Vehicle currentVehicle) {
             if (!VehicleExists(currentVehicle)) {
                 return false;
             }

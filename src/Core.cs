@@ -79,7 +79,7 @@ namespace Havoc
 
                 // With KeepMadDrivers off, every new mad driver releases all tracked drivers
                 // instead of being added.
-                HandleMadDriversPersistance(ped);
+                HandleMadDriversPersistence(ped);
             }
         }
 
@@ -119,7 +119,7 @@ namespace Havoc
             }
         }
 
-        private void HandleMadDriversPersistance(Ped ped) {
+        private void HandleMadDriversPersistence(Ped ped) {
             if (!_configProvider.Configuration.KeepMadDrivers) {
                 MadDriversHandling.ReleaseMadDriversAndTheirVehicles();
                 return;
