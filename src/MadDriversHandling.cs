@@ -192,9 +192,7 @@ namespace Havoc {
             foreach (var item in MadDriversAndTheirVehicles) {
                 // The blip is placed at the vehicle's position at creation time and does not
                 // follow it.
-                Blip blip = Blip.AddBlip(new Vector3(item.MadDriversVehicle.Position.X,
-                    item.MadDriversVehicle.Position.Y,
-                    item.MadDriversVehicle.Position.Z));
+                Blip blip = Blip.AddBlip(item.MadDriversVehicle.Position);
 
                 blip.Icon = BlipIcon.Building_Garage;
                 blip.RouteActive = false;
